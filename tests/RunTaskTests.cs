@@ -49,7 +49,7 @@ namespace Tests
 
         static void CloseBox(string caption)
         {
-            Assert.Equal(0, Wait(Process.Start(new ProcessStartInfo("timeout", "60 xdotool search --sync --name " + caption + " key Return") { UseShellExecute = false })));
+            Assert.Equal(0, Wait(Process.Start(new ProcessStartInfo("timeout", "50 xdotool search --sync --name " + caption + " key Return") { UseShellExecute = false })));
         }
 
         static int Run(string dir, string option, string caption = null)
@@ -93,10 +93,15 @@ namespace Tests
         }
 
         [Fact]
-        public void AccessDeniedRelaunchesOnceWithAdmin()
+        public void ErrorsShowBoxAndAccessDeniedRelaunchesOnce()
         {
             string dir = CopyRunTask();
             File.WriteAllText(Path.Combine(dir, "settings.xml"), "kept");
+            // Mono reports a registry it may not write as SecurityException: shown at once, with no relaunch.
+            Process p = Launch(dir, "-addtoshell", true);
+            CloseBox("Error");
+            Assert.Equal(0, Wait(p));
+
             // The first process ends once it has started the relaunch, which shows the error.
             Assert.Equal(0, Wait(Launch(dir, "-update", true)));
             CloseBox("Error");
