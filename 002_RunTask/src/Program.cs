@@ -108,8 +108,8 @@ namespace RunTask
             {
                 // Creates the whole key path if it is missing and overwrites the default value if
                 // it exists, so adding twice leaves one entry.
-                RegistryKey menu = Registry.ClassesRoot.CreateSubKey(key + @"\command");
-                menu.SetValue("", @"""" + Application.StartupPath + @"\DotNetResolver.exe"" ""%1""");
+                using (RegistryKey menu = Registry.ClassesRoot.CreateSubKey(key + @"\command"))
+                    menu.SetValue("", @"""" + Application.StartupPath + @"\DotNetResolver.exe"" ""%1""");
             }
             MessageBox.Show(@"Succesfully integrated with Windows Explorer", @"DotNet Resolver", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
